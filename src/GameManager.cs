@@ -85,6 +85,7 @@ public class GameManager : MonoBehaviour {
             VideoView.SetActive(false);
             StopCoroutine("IEVideoMissTimer");
         });
+        StartCoroutine("IEVideoMissTimer");
 
         pool = transform.Find("pool");
         poolL = pool.Find("L");
@@ -201,6 +202,7 @@ public class GameManager : MonoBehaviour {
             ballTips[0].DOScaleY(0, 0.1f);
             ballTips[1].DOScaleY(0, 0.1f);
             ShowEndView();
+            StartCoroutine(IEShowInsert());
             Global.instance.BgmMgr.Stop();
 
             float bestScore = PlayerPrefs.GetFloat("BestScore");
@@ -287,16 +289,14 @@ public class GameManager : MonoBehaviour {
     /// right with 1.
     /// </summary>
     void ToCreateBall() {
-        GameObject ball = null;
         for (int i = 0; i < 2; i++) {
+            GameObject ball = null;
             var pool = i == 0 ? poolL : poolR;
             if (pool.childCount > 0) {
                 ball = pool.GetChild(0).gameObject;
                 ball.SetActive(true);
                 ball.transform.parent = runingPool;
             }
-            // ball is not reset between sides, so the right side reuses the left's ball when poolR
-            // is empty.
             if (null == ball) {
                 ball = Instantiate(Global.instance.ballPrefab);
             }
@@ -378,6 +378,7 @@ public class GameManager : MonoBehaviour {
             // timeColor cycles 0 to 4 each ten seconds: timer 57 gives 5 % 5 = 0.
             if (timeColor != (int)timer / 10 % 5) {
                 timeColor = (int)timer / 10 % 5;
+                ChangeColor(timeColor, true);
             }
             yield return new WaitForSeconds(0.01f);
         }
@@ -398,10 +399,11 @@ public class GameManager : MonoBehaviour {
     }
     //创建礼物
     IEnumerator IEGift() {
-        // The loop ends once a gift has been spawned, so one gift per run unless another coroutine
-        // is started.
-        while (!isGameover && !hasGift) {
+        // One gift at a time: a new one may drop once the last has been eaten.
+        while (!isGameover) {
             yield return new WaitForSeconds(UnityEngine.Random.Range(5, 10));
+            if (hasGift)
+                continue;
             hasGift = true;
             GameObject scoreGo = Instantiate(Global.instance.scorePrefab);
             SpriteRenderer _sr = scoreGo.GetComponent<SpriteRenderer>();

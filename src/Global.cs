@@ -152,6 +152,7 @@ public class Global : MonoBehaviour
 
     //数字赋值 小数
     public void SetImageNum(Transform t ,float num,Sprite[] sp) {
+        num += 0.005f;
         int tmp = (int)num;
         float old = num - tmp;
 
@@ -159,8 +160,6 @@ public class Global : MonoBehaviour
         arr[0] = tmp / 100;
         arr[1] = (tmp - arr[0] * 100) / 10;
         arr[2] = (int)(num - arr[0] * 100 - arr[1] * 10);
-        // Truncation, not rounding: float error can drop a hundredths digit, e.g. 0.29 may show as
-        // 0.28.
         arr[3] = (int)(old * 10);
         arr[4] = (int)(old * 100) - arr[3] * 10;
 

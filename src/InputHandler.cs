@@ -276,8 +276,8 @@ public class InputHandler : MonoBehaviour
 
     void BackControl()
     {
-
-
+        ExitView.SetActive(true);
+        TransformLocalScaleUp(ExitButton[ExitIndex].gameObject);
     }
 
     /// <summary>

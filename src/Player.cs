@@ -112,6 +112,7 @@ public class Player : MonoBehaviour
             else
             {
                 moveDir = EPlayerMoveDir.Idle;
+                Global.instance.PlayFootSound(false);
 
                 if (smile)
                 {
@@ -123,9 +124,6 @@ public class Player : MonoBehaviour
                 }
             }
         }
-        // Footsteps stop on any key release, even when movement carries on in the other direction.
-        Global.instance.PlayFootSound(false);
-
     }
 
     IEnumerator IEDelayBox()

@@ -75,10 +75,10 @@ namespace DG.Tweening {
         }
 
         static Tweener Float(UnityEngine.Object target, float end, float duration, Func<float> get, Action<float> set) =>
-            To(target, duration, () => { var a = get(); return p => set(a + (end - a) * p); });
+            To(target, duration, () => { var a = get(); return p => set(p < 1 ? a + (end - a) * p : end); });
 
         static Tweener Tint(UnityEngine.Object target, Color end, float duration, Func<Color> get, Action<Color> set) =>
-            To(target, duration, () => { var a = get(); return p => set(Color.Lerp(a, end, p)); });
+            To(target, duration, () => { var a = get(); return p => set(p < 1 ? Color.Lerp(a, end, p) : end); });
 
         public static Tweener DOAnchorPosX(this RectTransform t, float x, float duration) =>
             Float(t, x, duration, () => t.anchoredPosition.x, v => t.anchoredPosition = new Vector2(v, t.anchoredPosition.y));
@@ -89,7 +89,7 @@ namespace DG.Tweening {
         public static Tweener DOColor(this Image i, Color c, float duration) => Tint(i, c, duration, () => i.color, v => i.color = v);
         public static Tweener DOColor(this SpriteRenderer r, Color c, float duration) => Tint(r, c, duration, () => r.color, v => r.color = v);
         public static Tweener DOMove(this Transform t, Vector3 end, float duration) =>
-            To(t, duration, () => { var a = t.position; return p => t.position = a + (end - a) * p; });
+            To(t, duration, () => { var a = t.position; return p => t.position = p < 1 ? a + (end - a) * p : end; });
         public static Tweener DOMoveX(this Transform t, float x, float duration) =>
             Float(t, x, duration, () => t.position.x, v => t.position = new Vector3(v, t.position.y, t.position.z));
         public static Tweener DOMoveY(this Transform t, float y, float duration) =>
