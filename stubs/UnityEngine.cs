@@ -275,7 +275,6 @@ namespace UnityEngine {
 
     public class Collider2D : Behaviour {
         public bool isTrigger;
-        public Vector2 offset;
     }
 
     public class BoxCollider2D : Collider2D {
@@ -455,7 +454,7 @@ namespace UnityEngine {
 
         static (float x0, float y0, float x1, float y1) Box(BoxCollider2D c) {
             var s = c.transform.lossyScale;
-            var p = c.transform.position + Vector3.Scale(s, c.offset);
+            var p = c.transform.position;
             float w = Math.Abs(c.size.x * s.x) / 2, h = Math.Abs(c.size.y * s.y) / 2;
             return (p.x - w, p.y - h, p.x + w, p.y + h);
         }
