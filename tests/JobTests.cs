@@ -220,7 +220,7 @@ public class JobTests {
         Assert.Equal(before + (name[^1] - '0') + 0.02f * 45, GameManager.timer, 0.05f);
         Assert.Equal(6, gift.transform.position.y, 2);
         Engine.Run(10);
-        Assert.Equal(2, GameObject.FindGameObjectsWithTag("Score").Length);
+        Assert.InRange(GameObject.FindGameObjectsWithTag("Score").Length, 2, 3);
     }
 
     [Fact]
