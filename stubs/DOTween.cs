@@ -99,7 +99,7 @@ namespace DG.Tweening {
         public static Tweener DOScaleY(this Transform t, float y, float duration) => Float(t, y, duration, () => t.localScale.y, v => t.localScale.y = v);
         public static Tweener DORotate(this Transform t, Vector3 end, float duration) => Float(t, end.z, duration, () => t.eulerAngles.z, v => t.eulerAngles.z = v);
         public static Tweener DOOrthoSize(this Camera c, float size, float duration) => Float(c, size, duration, () => c.orthographicSize, v => c.orthographicSize = v);
-        public static Tweener DOShakePosition(this Camera c, float duration, float strength = 3, int vibrato = 10, float randomness = 90) =>
+        public static Tweener DOShakePosition(this Camera c, float duration, float strength, int vibrato, float randomness) =>
             To(c, duration, () => {
                 var a = c.transform.position;
                 return p => c.transform.position = p < 1 ? a + new Vector3(UnityEngine.Random.Range(-strength, strength), UnityEngine.Random.Range(-strength, strength), 0) * (1 - p) : a;

@@ -174,7 +174,7 @@ namespace UnityEngine {
 
     public static class Random {
         static System.Random random = new System.Random();
-        public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);
+        public static int Range(int min, int max) => random.Next(min, max);
         public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
     }
 
@@ -413,14 +413,13 @@ namespace UnityEngine {
         }
 
         internal static void Destroy(Object o) {
-            if (o is GameObject g) {
-                g.transform.up?.children.Remove(g.transform);
-                foreach (var t in Tree(g).ToList()) {
-                    objects.Remove(t);
-                    t.components.ForEach(c => c.destroyed = true);
-                    t.destroyed = true;
-                }
-            } else if (o is not null) o.destroyed = true;
+            var g = (GameObject)o;
+            g.transform.up?.children.Remove(g.transform);
+            foreach (var t in Tree(g).ToList()) {
+                objects.Remove(t);
+                t.components.ForEach(c => c.destroyed = true);
+                t.destroyed = true;
+            }
         }
 
         // A copy of the whole hierarchy; public fields are copied, and references inside it point to the copies.
