@@ -203,7 +203,7 @@ public class Player : MonoBehaviour
     //笑容
     IEnumerator IENotSmile()
     {
-        if (lwfPlayer.AnimState.Equals("stay"))
+        if (lwfPlayer.AnimState.StartsWith("stay"))
         {
             lwfPlayer.IdleSmile();
         }

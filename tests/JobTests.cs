@@ -221,6 +221,10 @@ public class JobTests {
         Assert.Equal(6, gift.transform.position.y, 2);
         Engine.Run(10);
         Assert.InRange(GameObject.FindGameObjectsWithTag("Score").Length, 2, 3);
+        // Another gift eaten while standing keeps the standing smile.
+        UnityEngine.Object.Instantiate(gift).transform.position = Hero.position;
+        Engine.Frame();
+        Assert.Equal("staySmile", Hero.GetComponent<PlayerAnim>().AnimState);
     }
 
     [Fact]
