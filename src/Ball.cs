@@ -13,7 +13,7 @@ public class Ball : MonoBehaviour {
     public int colorId;
     private float angleSpeed = 3f;
     float height;
-    float baseGrivaty;
+    float baseGravity;
     int ballBirthPosx = 14;
     int ballBirthPosxMax = 16;
     Transform ball;
@@ -68,8 +68,8 @@ public class Ball : MonoBehaviour {
     public void SetProps(float size, int colorId, float speed, int side, float height) {
         this.size = size;
         this.transform.localScale = Vector2.one * size;
-        baseGrivaty = Random.Range(1.05f,1.2f);
-        rigi2d.gravityScale = baseGrivaty;
+        baseGravity = Random.Range(1.05f,1.2f);
+        rigi2d.gravityScale = baseGravity;
         this.colorId = colorId;
         sr.sprite = Global.instance.BallSp[colorId];
         // Side is -1 for left, 1 for right: speed is negated so a left ball moves right, and spin

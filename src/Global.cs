@@ -28,7 +28,7 @@ public class Global : MonoBehaviour
     public static Vector2 ScreenRT;
 
     /// <summary>
-    /// Both palettes have five entries; ChanracterColor is indexed by CharacterId, which PlayerAnim
+    /// Both palettes have five entries; CharacterColor is indexed by CharacterId, which PlayerAnim
     /// draws from 0 to 4.
     /// </summary>
     public static Color[] Color = new Color[]
@@ -40,7 +40,7 @@ public class Global : MonoBehaviour
         new Color32(228, 163, 8, 255)
     };
 
-    public static Color[] ChanracterColor = new Color[]
+    public static Color[] CharacterColor = new Color[]
     {
         new Color32(194, 113, 248, 255),
         new Color32(248, 113, 122, 255),
@@ -129,7 +129,7 @@ public class Global : MonoBehaviour
     }
 
     //播放护盾破碎
-    public void PlaySheildSound() {
+    public void PlayShieldSound() {
         // PlayOneShot lets the break sound overlap whatever this source is already playing instead
         // of replacing its clip.
         BallSoundMgr.PlayOneShot(AudioClip_Broken);

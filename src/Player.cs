@@ -25,9 +25,9 @@ public class Player : MonoBehaviour
 
     private EPlayerMoveDir moveDir;
 
-    private bool touchiingL;
+    private bool touchingL;
 
-    private bool touchiingR;
+    private bool touchingR;
 
     private bool triggeredGuard;
 
@@ -62,11 +62,11 @@ public class Player : MonoBehaviour
     {
         if (dir == -1)
         {
-            touchiingL = true;
+            touchingL = true;
         }
         else if (dir == 1)
         {
-            touchiingR = true;
+            touchingR = true;
         }
 
         // Scale is flipped on x so the sprite faces the way it moves.
@@ -88,23 +88,23 @@ public class Player : MonoBehaviour
     {
         if (dir == -1)
         {
-            touchiingL = false;
+            touchingL = false;
         }
         else if (dir == 1)
         {
-            touchiingR = false;
+            touchingR = false;
         }
 
         // Only releasing the key for the current direction changes movement; if the opposite key
         // is still held, the player turns that way instead of stopping.
         if (dir.Equals((int)moveDir))
         {
-            if (dir == -1 && touchiingR)
+            if (dir == -1 && touchingR)
             {
                 moveDir = EPlayerMoveDir.Right;
                 transform.localScale = new Vector3((int)moveDir * scaleRatio, scaleRatio, 1);
             }
-            else if (dir == 1 && touchiingL)
+            else if (dir == 1 && touchingL)
             {
                 moveDir = EPlayerMoveDir.Left;
                 transform.localScale = new Vector3((int)moveDir * scaleRatio, scaleRatio, 1);
@@ -145,7 +145,7 @@ public class Player : MonoBehaviour
             {
                 if (GameManager.instance.hasShield)
                 {
-                    Global.instance.PlaySheildSound();
+                    Global.instance.PlayShieldSound();
 
                     GameManager.instance.hasShield = false;
                     guard.SetActive(false);
@@ -168,7 +168,7 @@ public class Player : MonoBehaviour
                     for (int i = 0; i < count; i++)
                     {
                         // Death pieces are tinted to match the character chosen in PlayerAnim.
-                        tran.GetChild(i).GetComponent<SpriteRenderer>().color = Global.ChanracterColor[Global.instance.CharacterId];
+                        tran.GetChild(i).GetComponent<SpriteRenderer>().color = Global.CharacterColor[Global.instance.CharacterId];
                     }
                     go.transform.position = transform.position;
 
@@ -184,7 +184,7 @@ public class Player : MonoBehaviour
             Global.instance.PlaySound(Global.instance.AudioClip_EatGift);
             GameManager.instance.hasGift = false;
             col.transform.DOPause();
-            StartCoroutine(IENotSmile());
+            StartCoroutine(IESmile());
             string sp = col.GetComponent<SpriteRenderer>().sprite.name;
             // The time bonus comes from the last character of the gift sprite name, which has to
             // be a digit; otherwise int.Parse throws.
@@ -201,7 +201,7 @@ public class Player : MonoBehaviour
     }
 
     //笑容
-    IEnumerator IENotSmile()
+    IEnumerator IESmile()
     {
         if (lwfPlayer.AnimState.StartsWith("stay"))
         {

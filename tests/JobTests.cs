@@ -174,7 +174,7 @@ public class JobTests {
         Assert.Contains("[sound] die", Output(() => Hit(balls[0])));
         Assert.True(GameManager.isGameover);
         var bone = GameObject.Find("DeadEffect(Clone)").transform.Find("bones").GetChild(0);
-        Assert.Equal(Global.ChanracterColor[Global.instance.CharacterId], bone.GetComponent<SpriteRenderer>().color);
+        Assert.Equal(Global.CharacterColor[Global.instance.CharacterId], bone.GetComponent<SpriteRenderer>().color);
         Engine.Run(1.1f);
         Assert.Null(Hero);
     }
