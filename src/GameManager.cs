@@ -113,9 +113,6 @@ public class GameManager : MonoBehaviour {
         share_btn.onClick.AddListener(() => {
             SdkManager.instance.DoShare();
         });
-        //结束界面 数据展示
-        RectTransform your_score = EndView.transform.Find("score").GetComponent<RectTransform>();
-        RectTransform bgbest_score = EndView.transform.Find("btns").GetComponent<RectTransform>();
 
         // Shows exactly one randomly chosen background child and hides the rest.
         int rd = UnityEngine.Random.Range(0, bgs.childCount);

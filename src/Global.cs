@@ -153,17 +153,16 @@ public class Global : MonoBehaviour
     //数字赋值 小数
     public void SetImageNum(Transform t ,float num,Sprite[] sp) {
         num += 0.005f;
-        int tmp = (int)num;
-        float old = num - tmp;
+        int whole = (int)num;
+        float fraction = num - whole;
 
         int[] arr = new int[5];
-        arr[0] = tmp / 100;
-        arr[1] = (tmp - arr[0] * 100) / 10;
+        arr[0] = whole / 100;
+        arr[1] = (whole - arr[0] * 100) / 10;
         arr[2] = (int)(num - arr[0] * 100 - arr[1] * 10);
-        arr[3] = (int)(old * 10);
-        arr[4] = (int)(old * 100) - arr[3] * 10;
+        arr[3] = (int)(fraction * 10);
+        arr[4] = (int)(fraction * 100) - arr[3] * 10;
 
-        Image[] arrimg = new Image[5];
         for (int i = 0; i < 5; i++)
         {
             // Leading zeros are hidden: the hundreds image only when it is 0, the tens image only
