@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Game;
 
-/// <summary>The rules that the jobs rest on, where a fault can hide.</summary>
+/// <summary>The rules that play rests on, where a fault can hide.</summary>
 public class RuleTests {
     [Fact]
     public void NumbersHideLeadingZerosAndRoundToTheHundredth() {

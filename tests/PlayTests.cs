@@ -7,10 +7,10 @@ using UnityEngine.UI;
 using Xunit;
 using static Game;
 
-/// <summary>One test a job of JOBS.md, through the scenes as the program builds them.</summary>
-public class JobTests {
+/// <summary>One test for each part of play, through the scenes as the program builds them.</summary>
+public class PlayTests {
     [Fact]
-    public void Job01_SplashLoadsGame() {
+    public void SplashLoadsGame() {
         Load("start");
         Engine.Run(1.5f);
         Assert.Equal("start", SceneManager.GetActiveScene().name);
@@ -19,7 +19,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job02_BeginScreen() {
+    public void BeginScreen() {
         Load("game", () => PlayerPrefs.SetFloat("BestScore", 12.34f));
         Assert.Equal("( 5 s )", Gm.videoTime_t.text);
         Engine.Run(0.25f);
@@ -36,7 +36,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job03_VideoGivesShield() {
+    public void VideoGivesShield() {
         Load();
         Do("click video_btn");
         Assert.False(Gm.VideoView.activeSelf);
@@ -47,7 +47,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job04_NoVideoClosesOffer() {
+    public void NoVideoClosesOffer() {
         Load();
         Do("click novideo_btn");
         Assert.False(Gm.VideoView.activeSelf);
@@ -55,14 +55,14 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job05_Share() {
+    public void Share() {
         Load();
         Assert.Contains("[sdk] share", Output(() => Do("click share_btn")));
         Assert.Contains("[sdk] share", Output(() => Gm.endShare_btn.onClick.Invoke()));
     }
 
     [Fact]
-    public void Job06_OkBeginsPlay() {
+    public void OkBeginsPlay() {
         Load();
         Do("press Return");
         Assert.False(Gm.LeftTip.activeSelf || Gm.RightTip.activeSelf || Gm.BeginView.activeSelf || Gm.VideoView.activeSelf);
@@ -75,7 +75,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job07_TimerAndBar() {
+    public void TimerAndBar() {
         Load();
         Do("click begin_btn");
         Engine.Run(1);
@@ -95,7 +95,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job08_BallsFlyFromBothSides() {
+    public void BallsFlyFromBothSides() {
         Load();
         Do("click begin_btn");
         Engine.Run(1.35f);
@@ -122,7 +122,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job09_EdgeMarkersFollowBalls() {
+    public void EdgeMarkersFollowBalls() {
         Load();
         Do("click begin_btn");
         Engine.Run(1.8f);
@@ -139,7 +139,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job10_PlayerRuns() {
+    public void PlayerRuns() {
         Load();
         Do("click begin_btn");
         Do("press RightArrow");
@@ -160,7 +160,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job11_HitBreaksShieldThenKills() {
+    public void HitBreaksShieldThenKills() {
         Load();
         Do("click video_btn");
         Do("click begin_btn");
@@ -180,7 +180,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job12_GameOver() {
+    public void GameOver() {
         Load("game", () => PlayerPrefs.SetFloat("BestScore", 0.5f));
         Do("click begin_btn");
         Engine.Run(1.35f);
@@ -201,7 +201,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job13_GiftAddsSeconds() {
+    public void GiftAddsSeconds() {
         Load();
         Do("click begin_btn");
         Harmless();
@@ -228,7 +228,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job14_ReplayReloadsWithTipsHidden() {
+    public void ReplayReloadsWithTipsHidden() {
         Load();
         Do("click begin_btn");
         Engine.Run(1.35f);
@@ -244,7 +244,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job15_ExitDialog() {
+    public void ExitDialog() {
         Load();
         var input = GameObject.Find("InputHandler").GetComponent<InputHandler>();
         Do("press Escape");
@@ -263,7 +263,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job16_RoleAnimation() {
+    public void RoleAnimation() {
         Load("start", () => PlayerPrefs.SetInt("Role1", 1));
         var cache = ResourceCache.SharedInstance().textureCache;
         Assert.Equal(Color.white, cache["CoolQ/CoolQ/CoolQ1/CoolQ"].Entity().material.color);
