@@ -238,14 +238,14 @@ public class InputHandler : MonoBehaviour
             Debug.Log("结束界面 右按键");
             // The old index is kept so the button losing focus returns to normal size before the
             // new one is enlarged.
-            int tmp = ExitIndex;
+            int oldIndex = ExitIndex;
             ExitIndex++;
             // Wraps from the last button back to the first.
             if (ExitIndex >= ExitButton.Length) {
                 Debug.Log("超出范围回到原始");
                 ExitIndex = 0;
             }
-            TransformRecoveryLocalScale(ExitButton[tmp].gameObject);
+            TransformRecoveryLocalScale(ExitButton[oldIndex].gameObject);
 
             TransformLocalScaleUp(ExitButton[ExitIndex].gameObject);
 
@@ -257,7 +257,7 @@ public class InputHandler : MonoBehaviour
         if (ExitView.activeSelf)
         {
             Debug.Log("结束界面 左按键");
-            int tmp = ExitIndex;
+            int oldIndex = ExitIndex;
             ExitIndex--;
             if (ExitIndex < 0)
             {
@@ -265,7 +265,7 @@ public class InputHandler : MonoBehaviour
                 // Wraps from the first button to the last.
                 ExitIndex = ExitButton.Length - 1;
             }
-            TransformRecoveryLocalScale(ExitButton[tmp].gameObject);
+            TransformRecoveryLocalScale(ExitButton[oldIndex].gameObject);
 
             TransformLocalScaleUp(ExitButton[ExitIndex].gameObject);
 
